@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "DealTutorialObject")]
+public class DealTutorialObject : DealObject
+{
+}
