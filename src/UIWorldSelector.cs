@@ -441,7 +441,7 @@ public class UIWorldSelector : UIScreenBase {
 		//tutorial - do some highlighting stuff
 		if (GameHandler.Instance.dealObject is DealTutorialObject) {
 			var dealUserStat = DealHandler.Instance.GetUserStats(GameHandler.Instance.dealObject);
-			if (dealUserStat.wins >= 1) {
+			if (dealUserStat != null && dealUserStat.wins >= 1) {
 				worldPanels[currentWorldpanelIndex].RevealAllDeals();
 				if (GetNumWorldUnlocked() > 1) {
 					navigator.Show(3f);
