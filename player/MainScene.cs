@@ -117,7 +117,7 @@ public static class MainScene
 
         // The world selection screen and its templates.
         GameObject groundPlane = Add("GroundPlane", worldRoot.transform);
-        groundPlane.AddComponent<MeshRenderer>();
+        groundPlane.AddComponent<MeshRenderer>().material.color = game.gameWorldSettings[0].backgroundColor;
         SetSortingLayer sorting = groundPlane.AddComponent<SetSortingLayer>();
         sorting.MySortingLayer = "Background";
         sorting.MySortingOrderInLayer = -10;

@@ -14,8 +14,6 @@ public class UIDealInfoPanel : MonoBehaviour
     public Color flashColor = Color.white;
 
     public BaseDealObject thisDeal;
-    public World world;
-    public int dealIndex;
 
     private Color textColor;
 
@@ -33,8 +31,6 @@ public class UIDealInfoPanel : MonoBehaviour
     public void Init(BaseDealObject deal, World world, int index)
     {
         thisDeal = deal;
-        this.world = world;
-        dealIndex = index;
         dealText.text = (index + 1).ToString();
         textColor = dealText.color;
         devText.gameObject.SetActive(false);

@@ -107,7 +107,6 @@ namespace UnityEngine
         public static void Frame()
         {
             frame++;
-            Time.deltaTime = FrameTime;
             Time.time = frame * FrameTime;
             List<MonoBehaviour> behaviours = SceneComponents<MonoBehaviour>();
             foreach (MonoBehaviour b in behaviours)

@@ -35,7 +35,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) { Host.DestroyLater(obj); }
         public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
 
-        public static Object Instantiate(Object original) { return Host.Instantiate(original); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Host.Instantiate(original); }
     }
 
@@ -87,7 +86,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
-        public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
     }
 
     public class Component : Object
@@ -95,7 +93,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 
         // This object and its active descendants, depth first.
         public T[] GetComponentsInChildren<T>()
