@@ -155,7 +155,7 @@ namespace UnityEngine
         {
             foreach (Coroutine c in coroutines.ToArray())
             {
-                if (!c.done && !c.owner.gameObject.activeInHierarchy) c.done = true;
+                if (!c.done && (!c.owner || !c.owner.gameObject.activeInHierarchy)) c.done = true;
                 if (!c.done && due(c)) Step(c);
             }
             coroutines.RemoveAll(c => c.done);
