@@ -129,7 +129,6 @@ public static class MainScene
         screen.pageNavTransform = AddImage("PageNav", screen.transform, Color.clear).GetComponent<RectTransform>();
         screen.pageNavTransform.anchoredPosition = new Vector2(0, -850);
         screen.navigatorSprite = new Sprite { name = "dot" };
-        screen.currentWorldObject = worlds[0];
         screen.devTestUserPanel = Add("DevTestUserPanel", screen.transform).transform;
         screen.unlockAllButton = Add("UnlockAllButton", screen.transform).transform;
         screen.devTestUserPanel.gameObject.SetActive(false);

@@ -18,6 +18,9 @@ public class Navigator {
 	Sprite sprite;
 
 	Transform parent;
+
+	// The fade running on each icon, stopped when a newer one starts.
+	Dictionary<Image, Coroutine> imageFades = new Dictionary<Image, Coroutine>();
 	
 	public Navigator(Transform parent, Sprite sprite, int pages, int currentPage, UIWorldSelector parentHandler){
 		
@@ -86,7 +89,8 @@ public class Navigator {
 
 	void SetNavImageState(Image image, bool state, float animTime){
 		
-		parentHandler.StartCoroutine(DoSetImageState(image, state, animTime));
+		if(imageFades.ContainsKey(image)){ parentHandler.StopCoroutine(imageFades[image]); }
+		imageFades[image] = parentHandler.StartCoroutine(DoSetImageState(image, state, animTime));
 		
 	}
 

@@ -220,6 +220,10 @@ public class RobotPlayer : MonoBehaviour
         if (stats.wins > 0)
         {
             solverSettings.currentTestId += 1;
+            if (solverSettings.currentTestId >= solverSettings.testDeals.Count)
+            {
+                return;
+            }
             solverSettings.currentTestDeal = solverSettings.testDeals[solverSettings.currentTestId];
             
             RunSolver();
@@ -229,6 +233,10 @@ public class RobotPlayer : MonoBehaviour
         if (stats.tries > solverSettings.triesPerDeal)
         {
             solverSettings.currentTestId += 1;
+            if (solverSettings.currentTestId >= solverSettings.testDeals.Count)
+            {
+                return;
+            }
             solverSettings.currentTestDeal = solverSettings.testDeals[solverSettings.currentTestId];
 
             RunSolver();
@@ -259,8 +267,6 @@ public class RobotPlayer : MonoBehaviour
 
         prevBlockMoves.Clear();
         prevBlockMoves.AddRange(blockMoves);
-
-        blockMoves.Clear();
 
         RobotMove nextMove = FindNextMove();
 
@@ -385,7 +391,7 @@ public class RobotPlayer : MonoBehaviour
 
             if (move.nextStack != null)
             {
-                if (move.block.blockNumber == GameHandler.Instance.activeDeal.maxBlockNumber && move.currentStack.blockObjects.Count > 0 && move.currentStack.blockObjects[0].blockNumber == move.block.blockNumber && move.nextStack as NormalStack != null)
+                if (move.block.blockNumber == GameHandler.Instance.activeDeal.maxBlockNumber && move.currentStack.blockObjects.Count > 0 && move.currentStack.blockObjects[0] == move.block && move.nextStack as NormalStack != null)
                 {
                     move.nextStack = null;
                 }

@@ -139,7 +139,7 @@ public class UIWorldSelector : UIScreenBase {
 		//create pagenavigator after world has initiated
 		navigator = new Navigator(pageNavTransform, navigatorSprite, GetNumWorldUnlocked(), 0, this);
 		// _curWorldIndex is already 0 here, so the setter returns early and the background colour
-		// is set below instead.
+		// and current world object are set below instead.
 		currentWorldpanelIndex = 0;
 		// Page dots appear only when more than one world is unlocked and the first panel is not in
 		// tutorial view.
@@ -149,6 +149,7 @@ public class UIWorldSelector : UIScreenBase {
 		inputEnabled = true;
 		backgroundColor = worldPanels[_curWorldIndex].bgImage.color;
 		bgImage.color = backgroundColor;
+		currentWorldObject = worldPanels[_curWorldIndex].world;
 		worldPanels[0].Focus();
 	}
 
@@ -292,8 +293,8 @@ public class UIWorldSelector : UIScreenBase {
 			);
 		}
 
-        // Unlocks the next world from the keyboard with no progress check.
-        if (Input.GetKeyDown(KeyCode.U)) {
+        // Unlocks the next world from the keyboard with no progress check; the last panel has none.
+        if (Input.GetKeyDown(KeyCode.U) && currentWorldpanelIndex + 1 < worldPanels.Count) {
             UnLockNextWorld(null);
         }
 

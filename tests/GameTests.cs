@@ -28,6 +28,11 @@ public class GameTests : SceneTest
         Assert.Equal(0, screen.currentWorldpanelIndex);
         Assert.Equal(0f, screen.worldPanelTransform.anchoredPosition.x, 1);
         Assert.Equal(Color.white, dots[0].color);
+
+        // There is nothing to unlock after the last world.
+        Input("key RightArrow", "wait 1", "key U", "wait 5", "key U", "wait 1");
+        Assert.Equal(2, screen.currentWorldpanelIndex);
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]
@@ -140,6 +145,13 @@ public class GameTests : SceneTest
         Assert.True(stats.movesToWin > 0);
         Assert.Same(solver.testDeals[1], GameHandler.Instance.activeDeal);
         Assert.Equal(1, DealHandler.Instance.GetUserStats(solver.testDeals[0]).wins);
+        // The moves weighed one step before are kept, so a block is not moved straight back.
+        Assert.NotEmpty(GameHandler.Instance.robotPlayer.prevBlockMoves);
+
+        // After the last test deal the Solver stops.
+        WinLevel();
+        Assert.Equal(GameHandler.GameState.WorldSelect, GameHandler.Instance.gameState);
+        Assert.Equal(1, new RobotStats("small2", "small2").wins);
 
         Input("menu Clear test data");
         Assert.False(File.Exists(file));
@@ -158,6 +170,22 @@ public class GameTests : SceneTest
         one.DoubleClick();
         BlockObject hint = level.gameBlocks.Single(b => b.blockRenderer.material.color.Equals(b.highlightColor));
         Assert.Contains(level.normalStacks.Cast<BaseStack>().Concat(level.winStacks), s => s.CanAdd(hint));
+
+        // A highest block on another of its number may go to an empty stack to show that one.
+        var types = GameHandler.Instance.GetGameWorldSettings().blockSettings;
+        BlockObject Get(int type, int number) => level.gameBlocks.Single(b => b.blockSettings == types[type] && b.blockNumber == number);
+        foreach (BlockObject block in level.gameBlocks)
+        {
+            block.RemoveFromStack(block.currentStack);
+            block.childObject = null;
+            block.hidden = true;
+        }
+        for (int type = 0; type < 3; type++) LevelHandler.PutOnStack(Get(type, 1), level.winStacks[type]);
+        foreach (BlockObject block in new[] { Get(0, 2), Get(1, 2), Get(2, 2), Get(2, 3) }) LevelHandler.PutOnStack(block, level.dealStack[0]);
+        LevelHandler.PutOnStack(Get(0, 3), level.normalStacks[1]);
+        LevelHandler.PutOnStack(Get(1, 3), level.normalStacks[1]);
+        level.MoveDone();
+        Assert.Equal(Get(1, 3).highlightColor, Get(1, 3).blockRenderer.material.color);
     }
 
     [Fact]

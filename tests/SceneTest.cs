@@ -11,15 +11,20 @@ using Xunit;
 public abstract class SceneTest : IDisposable
 {
     protected readonly string dataPath = Directory.CreateTempSubdirectory().FullName;
+    /// <summary>What the game logs, exceptions the stand-in caught included.</summary>
+    protected readonly StringWriter log = new StringWriter();
+    readonly TextWriter stdout = Console.Out;
 
     protected SceneTest()
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+        Console.SetOut(log);
     }
 
     public void Dispose()
     {
         Host.Clear();
+        Console.SetOut(stdout);
     }
 
     protected static void Start(string robotStyle = "InActive")

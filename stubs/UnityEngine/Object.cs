@@ -121,6 +121,7 @@ namespace UnityEngine
         public static void print(object message) { Debug.Log(message); }
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
         public void StopAllCoroutines() { Host.StopCoroutines(this); }
+        public void StopCoroutine(Coroutine routine) { routine.done = true; }
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time); }
     }
 
