@@ -265,9 +265,6 @@ public class RobotPlayer : MonoBehaviour
             yield break;
         }
 
-        prevBlockMoves.Clear();
-        prevBlockMoves.AddRange(blockMoves);
-
         RobotMove nextMove = FindNextMove();
 
         if (moveCount > 50 && LevelHandler.Instance.dealStack[0].blockObjects.Count == 0)
