@@ -70,7 +70,7 @@ public class LevelHandler : MonoBehaviour
         {
             for (int number = 1; number <= deal.maxBlockNumber; number++)
             {
-                BlockObject block = ((GameObject)Instantiate(blockTemplate)).GetComponent<BlockObject>();
+                BlockObject block = Instantiate(blockTemplate).GetComponent<BlockObject>();
                 block.transform.SetParent(levelTransform, false);
                 block.Init(settings, number);
                 gameBlocks.Add(block);
@@ -107,7 +107,7 @@ public class LevelHandler : MonoBehaviour
 
     T CreateStack<T>(GameObject template, Vector3 localPosition) where T : BaseStack
     {
-        GameObject stackObject = (GameObject)Instantiate(template);
+        GameObject stackObject = Instantiate(template);
         stackObject.transform.SetParent(levelTransform, false);
         stackObject.transform.localPosition = localPosition;
         return stackObject.GetComponent<T>();

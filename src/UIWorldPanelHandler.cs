@@ -47,7 +47,7 @@ public class UIWorldPanelHandler : MonoBehaviour
 
 		get{
 
-			return (float)GetBeatenDealsCount() / (float)world.completedDealsToUnlockNext;
+			return (float)GetBeatenDealsCount() / world.completedDealsToUnlockNext;
 		}
 		
 	}
@@ -113,7 +113,7 @@ public class UIWorldPanelHandler : MonoBehaviour
 		int aDealIndex = 0;
 		foreach(BaseDealObject deal in world.dealList){
 
-			GameObject aLevelButtonObject = (GameObject)Instantiate(levelButtonTemplate);
+			GameObject aLevelButtonObject = Instantiate(levelButtonTemplate);
 			aLevelButtonObject.transform.SetParent(levelGridTransform, false);
 				
 			// set deal ref and index
@@ -142,7 +142,7 @@ public class UIWorldPanelHandler : MonoBehaviour
 		buildAudioObject.PostAudioEvent();
 		
 		// init first slot with tutorial info
-		GameObject aTutorialPanelObject = (GameObject)Instantiate(levelButtonTemplate);
+		GameObject aTutorialPanelObject = Instantiate(levelButtonTemplate);
 		aTutorialPanelObject.transform.SetParent(levelGridTransform, false);
 		
 		dealInfoPanels.Add(aTutorialPanelObject.transform.GetComponent<UIDealInfoPanel>());

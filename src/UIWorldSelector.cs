@@ -337,7 +337,7 @@ public class UIWorldSelector : UIScreenBase {
 		for (int i = 0; i < DealHandler.Instance.worldList.Count; i++) {
 			var thisWorld = DealHandler.Instance.worldList[i];
 			thisWorld.worldNum = i;
-			var go = (GameObject) Instantiate(worldPanelTemplate);
+			var go = Instantiate(worldPanelTemplate);
 			go.transform.SetParent(worldPanelTransform, false);
 			var rT = go.transform.GetComponent<RectTransform>();
 			rT.anchoredPosition = new Vector2(worldPanels.Count * rT.rect.width, 0f);
@@ -395,7 +395,6 @@ public class UIWorldSelector : UIScreenBase {
 	/// stats count as not won. E.g. 6 of 10 won with 0.5 gives 0.6 / 0.5 = 1.2.
 	/// </summary>
 	public float GetWorldProgress (World world) {
-		float progress = 0f;
 		var numDeals = world.dealList.Count;
 		var numCompletedDeals = 0;
 		foreach (var thisDeal in world.dealList) {
@@ -406,8 +405,7 @@ public class UIWorldSelector : UIScreenBase {
 			}
 		}
 
-		progress = ((float) numCompletedDeals / (float) numDeals) / world.completedDealsToUnlockNext;
-		return progress;
+		return ((float) numCompletedDeals / numDeals) / world.completedDealsToUnlockNext;
 	}
 
 	//debug
