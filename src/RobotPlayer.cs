@@ -388,7 +388,7 @@ public class RobotPlayer : MonoBehaviour
 
             if (move.nextStack != null)
             {
-                if (move.block.blockNumber == GameHandler.Instance.activeDeal.maxBlockNumber && move.currentStack.blockObjects.Count > 0 && move.currentStack.blockObjects[0] == move.block && move.nextStack as NormalStack != null)
+                if (move.block.blockNumber == GameHandler.Instance.activeDeal.maxBlockNumber && move.currentStack.blockObjects.Count > 0 && move.currentStack.blockObjects[0] == move.block && move.nextStack is NormalStack)
                 {
                     move.nextStack = null;
                 }
@@ -446,17 +446,17 @@ public class RobotPlayer : MonoBehaviour
 
     public static List<RobotMove> ShuffleMovesList(List<RobotMove> aList)
     {
-        System.Random _random = new System.Random();
+        System.Random random = new System.Random();
         
-        RobotMove myGO;
+        RobotMove swapMove;
         
         int n = aList.Count;
         for (int i = 0; i < n; i++) {
             // NextDouble returns a random number between 0 and 1.
-            int r = i + (int)(_random.NextDouble() * (n - i));
-            myGO = aList[r];
+            int r = i + (int)(random.NextDouble() * (n - i));
+            swapMove = aList[r];
             aList[r] = aList[i];
-            aList[i] = myGO;
+            aList[i] = swapMove;
         }
         
         return aList;
