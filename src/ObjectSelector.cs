@@ -111,12 +111,10 @@ public class ObjectSelector : MonoBehaviour
         {
             Ray ray = Camera.main.ScreenPointToRay(inputPosition);
             
-            RaycastHit hit = new RaycastHit();
-            
             {
-                BlockObject detedBlockObject = null;
+                BlockObject detectedBlockObject = null;
 
-                float detedDist = 85 * ScreenManager.Instance.scale;
+                float detectedDist = 85 * ScreenManager.Instance.scale;
 
                 foreach (BlockObject selectBlockObject in LevelHandler.Instance.gameBlocks)
                 {
@@ -129,16 +127,16 @@ public class ObjectSelector : MonoBehaviour
 
                     float dist = Vector3.Distance(objectPosition, localPosition);
 
-                    if (dist < detedDist)
+                    if (dist < detectedDist)
                     {
-                        detedDist = dist;
-                        detedBlockObject = selectBlockObject;
+                        detectedDist = dist;
+                        detectedBlockObject = selectBlockObject;
                     }
                 }
 
-                if (detedBlockObject && selectedObject == null)
+                if (detectedBlockObject && selectedObject == null)
                 {
-                    selectedObject = detedBlockObject;
+                    selectedObject = detectedBlockObject;
                 }
                     
                 
