@@ -191,7 +191,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (!obj) return;
-            if (obj is Transform) obj = ((Transform)obj).gameObject;
+            if (obj is Transform transform) obj = transform.gameObject;
             if (obj is GameObject go)
             {
                 foreach (Transform child in go.transform) DestroyNow(child.gameObject);
